@@ -47,9 +47,8 @@ namespace Subassembly
                 }
                 else
                 {
-                    // When the library exists but the template does not, the constructor returns
-                    // here without loading anything, so every proxy field stays null.
-                    return;
+                    // When the library exists but the template does not, the existing library
+                    // is loaded as it is.
                 }
             }
             if (doesNeedCompile)
@@ -84,12 +83,13 @@ namespace Subassembly
                 _GetLogicalNamesMethod = type.GetMethod("GetLogicalNames");
                 _GetInputParametersMethod = type.GetMethod("GetInputParameters");
                 _GetOutputParametersMethod = type.GetMethod("GetOutputParameters");
-                // Any failure while loading or reflecting is swallowed, and members assigned
-                // before the failure keep their values.
+                // Any failure while loading or reflecting is rethrown, which surfaces as a type
+                // initialization error on first use.
                 _subassemblyProxy = Activator.CreateInstance(type);
             }
             catch (Exception)
             {
+                throw;
             }
         }
         private static void CompileCodes(String sourceCodes, string[] assembliesReferenced, String outputDLLPath)

@@ -55,14 +55,13 @@ public class ProxyTests
     }
 
     [Fact]
-    public void LibraryWithoutTemplateLoadsNothing()
+    public void LibraryWithoutTemplateIsLoadedAsItIs()
     {
         Run("Draw");
         File.Delete(Template);
         var run = Run("Draw");
-        Assert.NotEqual(0, run.code);
-        Assert.Equal("", run.output);
-        Assert.Contains("NullReferenceException", run.error);
+        Assert.Equal(0, run.code);
+        Assert.Equal("Draw" + Values, run.output);
     }
 
     [Fact]
