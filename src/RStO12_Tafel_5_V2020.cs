@@ -111,7 +111,7 @@ namespace Subassembly
             finally
             {
                 if (provider != null)
-                    ((IDisposable)provider).Dispose();
+                    provider.Dispose();
             }
         }
         /// <summary>
