@@ -59,10 +59,7 @@ namespace Subassembly
                 String proxyCodes = templateText.Replace("%SubassemblyClassName_Proxy%", "RStO12_Tafel_5_V2020");
                 proxyCodes = proxyCodes.Replace("%XamlFileName_Proxy%", "426950c25e5e40c38b3f633e18dfcaa2");
                 proxyCodes = proxyCodes.Replace("%Version_Proxy%", "13.0.613.0");
-                string winFormsDLL = "System.Windows.Forms.dll";
-                string cSharpDLL = "Microsoft.CSharp.dll";
-                string systemDLL = "System.dll";
-                var referencedAssemblies = new String[] { winFormsDLL, cSharpDLL, systemDLL };
+                var referencedAssemblies = new String[] { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll" };
                 // The old library is removed before compiling so the compiler writes a fresh file
                 // to the same path.
                 if (File.Exists(outputFileName))
