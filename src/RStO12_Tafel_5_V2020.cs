@@ -70,24 +70,17 @@ namespace Subassembly
         }
         private static void InitializeMethods(String dllFile)
         {
-            try
-            {
-                Assembly assembly = Assembly.LoadFrom(dllFile);
-                // The type name passed here must match the class the template produces after
-                // substitution. Passing true makes a missing type throw instead of returning null.
-                var type = assembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.RStO12_Tafel_5_V2020", true);
-                _DrawMethod = type.GetMethod("Draw");
-                _GetLogicalNamesMethod = type.GetMethod("GetLogicalNames");
-                _GetInputParametersMethod = type.GetMethod("GetInputParameters");
-                _GetOutputParametersMethod = type.GetMethod("GetOutputParameters");
-                // Any failure while loading or reflecting is rethrown, which surfaces as a type
-                // initialization error on first use.
-                _subassemblyProxy = Activator.CreateInstance(type);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            Assembly assembly = Assembly.LoadFrom(dllFile);
+            // The type name passed here must match the class the template produces after
+            // substitution. Passing true makes a missing type throw instead of returning null.
+            var type = assembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.RStO12_Tafel_5_V2020", true);
+            _DrawMethod = type.GetMethod("Draw");
+            _GetLogicalNamesMethod = type.GetMethod("GetLogicalNames");
+            _GetInputParametersMethod = type.GetMethod("GetInputParameters");
+            _GetOutputParametersMethod = type.GetMethod("GetOutputParameters");
+            // Any failure while loading or reflecting throws out of the static constructor, which
+            // surfaces as a type initialization error on first use.
+            _subassemblyProxy = Activator.CreateInstance(type);
         }
         private static void CompileCodes(String sourceCodes, string[] assembliesReferenced, String outputDLLPath)
         {
